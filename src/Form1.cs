@@ -317,7 +317,7 @@ namespace GSMModemTest
             // chkbox
             // 
             this.chkbox.FalseValue = "false";
-            this.chkbox.FlatStyle = System.Windows.Forms.FlatStyle.Popup;
+            this.chkbox.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
             this.chkbox.HeaderText = "";
             this.chkbox.Name = "chkbox";
             this.chkbox.Resizable = System.Windows.Forms.DataGridViewTriState.False;

@@ -30,7 +30,8 @@ namespace BeldaLor.Tests
 		public void Dispose()
 		{
 			Script("stop");
-			Directory.Delete(Folder, true);
+			if (Directory.Exists(Folder))
+				Directory.Delete(Folder, true);
 		}
 
 		private void Script(string verb)
