@@ -6,9 +6,9 @@ cd "$(dirname "$0")"
 dpkg -s mono-devel xvfb xauth socat gcc >/dev/null 2>&1 || { apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q mono-devel xvfb xauth socat gcc; }
 dotnet build tests -nologo -v q
 bash stubs/modem.sh build
-packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 case "$1" in
 test)
+	packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 	LD_PRELOAD=$PWD/stubs/bin/ptyshim.so xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" tests/bin/Debug/net48/BeldaLor.Tests.dll -noappdomain -parallel none
 	;;
 start)

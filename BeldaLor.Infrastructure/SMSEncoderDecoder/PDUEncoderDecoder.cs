@@ -82,15 +82,14 @@ namespace BeldaLor.Infrastructure.SMSEncoderDecoder
 			foreach (char c in text)
 			{
 				int extension = ExtensionCharacters.IndexOf(c);
+				int septet = DefaultAlphabet.IndexOf(c);
 				if (extension >= 0)
 				{
 					septets.Add(0x1B);
 					septets.Add(ExtensionSeptets[extension]);
 				}
-				else if (DefaultAlphabet.IndexOf(c) >= 0)
-					septets.Add((byte)DefaultAlphabet.IndexOf(c));
 				else
-					septets.Add((byte)'?');
+					septets.Add((byte)(septet >= 0 ? septet : '?'));
 			}
 			return septets.ToArray();
 		}
