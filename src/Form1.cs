@@ -600,12 +600,12 @@ namespace GSMModemTest
 			DataRow drNew;
 			foreach(ManagementObject mnObj in mgmtSearcher.Get())
 			{
-				if(mnObj["Status"].ToString().Equals("OK"))
+				if(Convert.ToString(mnObj["Status"]).Equals("OK"))
 				{
 					drNew = myTable.NewRow();
-					drNew["Name"] = mnObj["Name"].ToString();
-					drNew["Model"] = mnObj["Model"].ToString();
-					drNew["Port"] = mnObj["AttachedTo"].ToString();
+					drNew["Name"] = Convert.ToString(mnObj["Name"]);
+					drNew["Model"] = Convert.ToString(mnObj["Model"]);
+					drNew["Port"] = Convert.ToString(mnObj["AttachedTo"]);
 					drNew["Baud Rate"] = Convert.ToInt32( mnObj["MaxBaudRateToSerialPort"]);	
 					myTable.Rows.Add(drNew);
 				}
@@ -700,7 +700,10 @@ namespace GSMModemTest
         {
             if(lbCellList.SelectedIndex >= 0)
             {
-                lbCellList.Items.RemoveAt(lbCellList.SelectedIndex);
+                int[] selectedIndices = new int[lbCellList.SelectedIndices.Count];
+                lbCellList.SelectedIndices.CopyTo(selectedIndices, 0);
+                for (int i = selectedIndices.Length - 1; i >= 0; i--)
+                    lbCellList.Items.RemoveAt(selectedIndices[i]);
             }
         }
 
@@ -949,7 +952,7 @@ namespace GSMModemTest
 						bAutoDelRead=chkbx_autodelete.Checked;
 
 						
-						sbDevice.Append("<Device name='"+name+"'>");
+						sbDevice.Append("<Device name='"+System.Security.SecurityElement.Escape(name)+"'>");
 						sbDevice.Append("<setting name='portname'><value>"+port+"</value></setting>");
 						sbDevice.Append("<setting name='baudrate'><value>"+baudrate.ToString()+"</value></setting>");
 						sbDevice.Append("<setting name='databits'><value>8</value></setting>");

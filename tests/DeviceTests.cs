@@ -12,6 +12,8 @@ namespace BeldaLor.Tests
 		// "hellohello" from 27838890001 (GSM 03.40 SMS-DELIVER example), and "Hi €" in UCS2 from +5550100200
 		private const string HelloDeliver = "07917283010010F5040BC87238880900F10000993092516195800AE8329BFD4697D9EC37";
 		private const string UcsDeliver = "0791448720003023040C915505012000000008992030317000400800480069002020AC";
+		// "world", part 2 of 2 of a concatenated message from 27838890001: a user data header, then the text
+		private const string PartDeliver = "07917283010010F5440BC87238880900F10000993092516195800C0500032A0202EE6F399B0C";
 
 		[Fact]
 		public void ConnectsToAModemThatAnswers()
@@ -64,15 +66,16 @@ namespace BeldaLor.Tests
 		[Fact]
 		public void ReadsTheInboxAndDeletesWhatItRead()
 		{
-			using (ModemStandIn modem = new ModemStandIn(HelloDeliver, UcsDeliver))
+			using (ModemStandIn modem = new ModemStandIn(HelloDeliver, UcsDeliver, PartDeliver))
 			using (GSMModemDevice device = new GSMModemDevice(true, modem.Port, 8, MessageStoreMemory.ModemStorage))
 			{
 				ArrayList messages = device.ReadMessagesFromDevice(MessageReadOption.ReadAll);
-				Assert.Equal(2, messages.Count);
+				Assert.Equal(3, messages.Count);
 				Assert.Equal("27838890001", ((SMS)messages[0]).Destination_Number_Or_Source_Number);
 				Assert.Equal("hellohello", ((SMS)messages[0]).Message);
 				Assert.Equal("+555010020000", ((SMS)messages[1]).Destination_Number_Or_Source_Number);
 				Assert.Equal("Hi €", ((SMS)messages[1]).Message);
+				Assert.Equal("world", ((SMS)messages[2]).Message);
 				Assert.Empty(device.ReadMessagesFromDevice(MessageReadOption.ReadAll));
 			}
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace BeldaLor.Infrastructure.SMSEncoderDecoder
@@ -46,10 +47,11 @@ namespace BeldaLor.Infrastructure.SMSEncoderDecoder
 			i += 2 + (digits + 1) / 2;
 			int dataCoding = octets[i + 1];
 			i += 9;	// past the protocol identifier, data coding and time stamp
+			int header = (octets[octets[0] + 1] & 0x40) != 0 ? octets[i + 1] + 1 : 0;	// a user data header, as a part of a concatenated message has, is skipped
 			if ((dataCoding & 0x0C) == 0x08)
-				sms.Message = Encoding.BigEndianUnicode.GetString(octets, i + 1, octets[i]);
+				sms.Message = Encoding.BigEndianUnicode.GetString(octets, i + 1 + header, octets[i] - header);
 			else
-				sms.Message = ToText(Unpack(octets, i + 1, octets[i]));
+				sms.Message = ToText(Unpack(octets, i + 1, octets[i]).Skip((header * 8 + 6) / 7).ToArray());	// the header and its fill bits take whole septets
 			return sms;
 		}
 
